@@ -109,6 +109,7 @@ public class Weapon : MonoBehaviour, IWeapon {
     }
 
     public void LookAtTarget() {
+        transform.LookAt(target);
     }
 
     public void Effect(float _delay) {
