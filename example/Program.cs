@@ -11,8 +11,7 @@ const string help = "shop: ad | buy N | next | back | play\n" +
     "game: fire | stop | weapon N | scope | reward | walk X Y | wait S";
 Shop shop = Scenes.BuildShop();
 Scenes.Game game = null;
-Engine.Frame(1f / 60);
-Console.WriteLine(Scenes.Show(shop, game));
+Step();
 for (string line; (line = Console.ReadLine()) != null; ) {
     var a = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
     int n = a.Length > 1 && int.TryParse(a[1], out int k) && k >= 0 && k < 4 ? k : -1;
@@ -39,7 +38,11 @@ for (string line; (line = Console.ReadLine()) != null; ) {
         case (false, "wait", 2) when float.TryParse(a[1], out float s): Scenes.Run(s); break;
         default: Console.WriteLine(help); continue;
     }
-    Engine.Frame(1f / 60);
+    Step();
+}
+
+void Step() {
+    Engine.Frame(Scenes.Frame);
     Console.WriteLine(Scenes.Show(shop, game));
 }
 
@@ -53,9 +56,11 @@ public static class Scenes {
         public GameManager manager;
     }
 
+    public const float Frame = 1f / 60;
+
     public static void Run(float seconds) {
-        for (int i = 0; i < Math.Round(seconds * 60); i++) {
-            Engine.Frame(1f / 60);
+        for (int i = 0; i < Math.Round(seconds / Frame); i++) {
+            Engine.Frame(Frame);
         }
     }
 
@@ -144,8 +149,7 @@ public static class Scenes {
     /// </summary>
     public static string Show(Shop shop, Game game) {
         if (shop != null) {
-            var shown = Enumerable.Range(0, 3).Where(i => shop.mesh.transform.GetChild(i).gameObject.activeSelf);
-            return $"coins {shop.coinTxt.text} | ammo {Texts(shop.txtBullets)} | mesh {string.Join(" ", shown)}";
+            return $"coins {shop.coinTxt.text} | ammo {Texts(shop.txtBullets)} | mesh {string.Join(" ", Shown(shop))}";
         }
         var p = game.player;
         var v = p.anim.values;
@@ -158,7 +162,10 @@ public static class Scenes {
             $" | bot {(game.bot ? game.bot.health.ToString() : "gone")} | lose {lose}";
     }
 
-    static string Texts(Text[] texts) => string.Join(" ", texts.Select(t => t.text));
+    public static int[] Shown(Shop shop) =>
+        Enumerable.Range(0, 3).Where(i => shop.mesh.transform.GetChild(i).gameObject.activeSelf).ToArray();
+
+    public static string Texts(Text[] texts) => string.Join(" ", texts.Select(t => t.text));
 
     static string On(GameObject button) => button.activeSelf ? "shown" : "hidden";
 }

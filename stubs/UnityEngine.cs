@@ -22,7 +22,7 @@ namespace UnityEngine {
             Time.deltaTime = dt;
             Time.time += dt;
             frame++;
-            var live = objects.Where(g => g.activeSelf).SelectMany(g => g.comps.OfType<MonoBehaviour>()).ToList();
+            var live = Live<MonoBehaviour>().ToList();
             foreach (var b in live.Where(b => !b.awoken)) {
                 b.awoken = true;
                 b.Send("Awake");
@@ -58,6 +58,9 @@ namespace UnityEngine {
             routines.Clear();
             doomed.Clear();
         }
+
+        // The components of type T on active objects.
+        internal static IEnumerable<T> Live<T>() => objects.Where(g => g.activeSelf).SelectMany(g => g.comps.OfType<T>());
 
         internal static void Run(MonoBehaviour owner, IEnumerator it) {
             if (it.MoveNext()) {
@@ -286,7 +289,7 @@ namespace UnityEngine {
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance) {
             hit = new RaycastHit { distance = float.MaxValue };
             var d = direction.normalized;
-            foreach (var c in Engine.objects.Where(g => g.activeSelf).SelectMany(g => g.comps.OfType<Collider>())) {
+            foreach (var c in Engine.Live<Collider>()) {
                 var oc = origin - c.transform.position;
                 float b = Vector3.Dot(oc, d), q = Vector3.Dot(oc, oc) - c.radius * c.radius, disc = b * b - q;
                 float t = -b - Mathf.Sqrt(disc);

@@ -1,6 +1,5 @@
 using System.Linq;
 using UnityEngine;
-using UnityEngine.UI;
 using UnityStandardAssets.CrossPlatformInput;
 using Xunit;
 
@@ -10,8 +9,6 @@ using Xunit;
 /// Each job driven through the scenes the example builds, by the methods its commands call.
 /// </summary>
 public class JobTests {
-    const float Frame = 1f / 60;
-
     public JobTests() {
         Engine.Unload();
         PlayerPrefs.DeleteAll();
@@ -21,7 +18,7 @@ public class JobTests {
 
     static Shop OpenShop() {
         var shop = Scenes.BuildShop();
-        Engine.Frame(Frame);
+        Engine.Frame(Scenes.Frame);
         return shop;
     }
 
@@ -33,8 +30,6 @@ public class JobTests {
         return game;
     }
 
-    static string Texts(Text[] texts) => string.Join(" ", texts.Select(t => t.text));
-
     static GameObject Mesh(Player p, int id) => ((Weapon)p.weaponC.weapons[id]).mesh;
 
     static GameObject[] Live(string name) => Engine.objects.Where(o => o.activeSelf && o.name == name).ToArray();
@@ -45,7 +40,7 @@ public class JobTests {
         PlayerPrefs.SetInt("bullets2", 5);
         var shop = OpenShop();
         Assert.Equal("70", shop.coinTxt.text);
-        Assert.Equal("16 0 5 0", Texts(shop.txtBullets));
+        Assert.Equal("16 0 5 0", Scenes.Texts(shop.txtBullets));
     }
 
     [Fact]
@@ -66,23 +61,22 @@ public class JobTests {
             shop.Buyweapon(i);
         }
         Assert.Equal("40", shop.coinTxt.text);
-        Assert.Equal("28 24 6 4", Texts(shop.txtBullets));
+        Assert.Equal("28 24 6 4", Scenes.Texts(shop.txtBullets));
         Assert.Equal(24, PlayerPrefs.GetInt("bullets1", 0));
         shop.Buyweapon(1);
         Assert.Equal("40", shop.coinTxt.text);
-        Assert.Equal("28 24 6 4", Texts(shop.txtBullets));
+        Assert.Equal("28 24 6 4", Scenes.Texts(shop.txtBullets));
     }
 
     [Fact]
     public void MeshesWrapAtBothEnds() {
         var shop = OpenShop();
-        int[] Shown() => Enumerable.Range(0, 3).Where(i => shop.mesh.transform.GetChild(i).gameObject.activeSelf).ToArray();
         shop.BackMesh();
-        Assert.Equal(new[] { 2 }, Shown());
+        Assert.Equal(new[] { 2 }, Scenes.Shown(shop));
         shop.NextMesh();
-        Assert.Equal(new[] { 0 }, Shown());
+        Assert.Equal(new[] { 0 }, Scenes.Shown(shop));
         shop.BackMesh();
-        Assert.Equal(new[] { 2 }, Shown());
+        Assert.Equal(new[] { 2 }, Scenes.Shown(shop));
     }
 
     [Fact]
@@ -90,7 +84,7 @@ public class JobTests {
         PlayerPrefs.SetInt("bullets1", 24);
         var p = Scenes.BuildGame().player;
         Scenes.Run(0.6f);
-        Assert.Equal("30 84 5 4", Texts(p.bulletText));
+        Assert.Equal("30 84 5 4", Scenes.Texts(p.bulletText));
         Assert.Equal(0, p.anim.values["weapon_id"]);
         Assert.False(Mesh(p, 0).activeSelf);
         Scenes.Run(0.2f);
@@ -103,7 +97,7 @@ public class JobTests {
         var p = game.player;
         var w = (Weapon)p.weaponC.curweapon;
         p.IsFire(true);
-        Engine.Frame(Frame);
+        Engine.Frame(Scenes.Frame);
         Assert.Equal("29", p.bulletText[0].text);
         Assert.Equal(190, game.bot.health);
         Assert.True(game.bot.killPlayer);
@@ -139,7 +133,7 @@ public class JobTests {
         Scenes.Run(1.8f);
         var hands = p.hands.position;
         p.IsFire(true);
-        Engine.Frame(Frame);
+        Engine.Frame(Scenes.Frame);
         Assert.NotEqual(hands, p.hands.position);
         Assert.False(p.anim.values.ContainsKey("Fire"));
     }
@@ -185,7 +179,7 @@ public class JobTests {
     [Fact]
     public void BotShotsLowerHealthFlashRedAndShowReward() {
         var p = Scenes.BuildGame().player;
-        Scenes.Run(2 * Frame);
+        Scenes.Run(2 * Scenes.Frame);
         Assert.True(p.imgHealth.fillAmount < 1);
         Assert.True(p.redScreen.color.a > 0);
         Assert.False(p.btnReward.activeSelf);
@@ -245,10 +239,10 @@ public class JobTests {
     public void StickInputSetsWalk() {
         var p = Play().player;
         CrossPlatformInputManager.SetAxis("Vertical", -0.3f);
-        Engine.Frame(Frame);
+        Engine.Frame(Scenes.Frame);
         Assert.Equal(true, p.anim.values["Walk"]);
         CrossPlatformInputManager.SetAxis("Vertical", 0);
-        Engine.Frame(Frame);
+        Engine.Frame(Scenes.Frame);
         Assert.Equal(false, p.anim.values["Walk"]);
     }
 }
