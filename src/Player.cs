@@ -119,11 +119,11 @@ public class Player : MonoBehaviour {
             // oldIndex is the selected weapon, so its counter refreshes on every frame the trigger
             // is held.
             UpdTextBullets(oldIndex);
-
-            // The reward button can only reappear once this drops below zero.
-            timerReward -= Time.deltaTime;
             
         }
+
+        // The reward button can only reappear once this drops below zero.
+        timerReward -= Time.deltaTime;
 
     }
 

@@ -37,7 +37,7 @@ public class Weapon : MonoBehaviour, IWeapon {
     bool isPlayer;
 
     public void SetPlayer(bool _isPlayer) {
-        isPlayer = true;
+        isPlayer = _isPlayer;
     }
 
     public bool IsReadyFire() => isReadyFire;
