@@ -24,7 +24,7 @@ public class Weapon : MonoBehaviour, IWeapon {
 
     public int bullets; // кол-во выстрелов
 
-    bool isBot;
+    bool hitsBots;
 
     public GameObject trailPrefab;
 
@@ -50,7 +50,7 @@ public class Weapon : MonoBehaviour, IWeapon {
         return bullets;
     }
 
-    public void SetFlag(bool _flag) => isBot = _flag;
+    public void SetFlag(bool _flag) => hitsBots = _flag;
 
     public void SetActive(bool active) {
         isActive = active;
@@ -72,24 +72,23 @@ public class Weapon : MonoBehaviour, IWeapon {
         }
         RaycastHit hit;
 
-        // The ray runs from the muzzle toward target, up to distance. When isBot is true, hits
+        // The ray runs from the muzzle toward target, up to distance. When hitsBots is true, hits
         // damage "Bot"-tagged objects; otherwise they damage "Player".
         if (Physics.Raycast(pointFire.position, target - pointFire.position, out hit, distance)) {
-            if (isBot) { // Если луч попал в противника
+            if (hitsBots) { // Если луч попал в противника
 
                 if (hit.collider.tag == "Bot") {
-                    Bot p_tmp = hit.collider.GetComponent<Bot>();
-                    p_tmp.TakeDamage(force);
+                    Bot bot = hit.collider.GetComponent<Bot>();
+                    bot.TakeDamage(force);
                     if (isPlayer) {
-                        p_tmp.SetKillPlayer(true);
+                        bot.SetKillPlayer(true);
                     } else {
-                        p_tmp.SetKillPlayer(false);
+                        bot.SetKillPlayer(false);
                     }
                 }
             } else {
                 if (hit.collider.tag == "Player") {
-                    Player p_tmp = hit.collider.GetComponent<Player>();
-                    p_tmp.TakeDamage(force);
+                    hit.collider.GetComponent<Player>().TakeDamage(force);
                 }
             }
             // The trail lives for the hit distance divided by 150, so at 160 units/s it ends near
