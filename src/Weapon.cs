@@ -137,10 +137,8 @@ public class Weapon : MonoBehaviour, IWeapon {
     }
 
     IEnumerator EffectPos(GameObject go_temp) {
-        int id = 0;
         // Keeps the flash on the muzzle until it is destroyed after 0.1 s.
         while(go_temp) {
-            id++;
             go_temp.transform.position = pointFire.position;
             go_temp.transform.rotation = pointFire.rotation;
             yield return null;

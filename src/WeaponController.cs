@@ -21,8 +21,7 @@ public class WeaponController : MonoBehaviour {
 
 
         foreach (var x in weaponsPrefab) {
-            IWeapon m = x.GetComponent<IWeapon>();
-            weapons.Add(m);
+            weapons.Add(x.GetComponent<IWeapon>());
         }
 
 
