@@ -6,10 +6,10 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Each job driven through the scenes the example builds, by the methods its commands call.
+/// The shop and game driven through the scenes the example builds, by the methods its commands call.
 /// </summary>
-public class JobTests {
-    public JobTests() {
+public class GameTests {
+    public GameTests() {
         Engine.Unload();
         PlayerPrefs.DeleteAll();
         Ads.Instance.rewarded = true;
@@ -214,7 +214,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void RewardHealsFullyAndKeepsTheButtonHiddenFor15SecondsOfFiring() {
+    public void RewardHealsFullyAndKeepsTheButtonHiddenFor15Seconds() {
         var p = Play().player;
         p.TakeDamage(40);
         Ads.Instance.rewarded = false;
